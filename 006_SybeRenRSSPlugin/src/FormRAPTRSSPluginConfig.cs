@@ -1,0 +1,139 @@
+using System;
+using System.Windows.Forms;
+using PluginBaseMobile;
+using System.Resources;
+using System.Drawing;
+using System.Globalization;
+
+namespace SybeRenRSSPlugin
+{
+    /// <summary>
+    /// Settings form that edits the feed address of the plug-in instance passed in.
+    /// </summary>
+    public class FormRAPTRSSPluginConfig : System.Windows.Forms.Form
+    {
+        private System.Windows.Forms.MainMenu mainMenu1;
+        private System.Windows.Forms.MenuItem menuItem1;
+        private System.Windows.Forms.MenuItem menuItem2;
+        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.Label labelUrl;
+        private main plugin;
+        private System.Resources.ResourceManager rm;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.mainMenu1 = new System.Windows.Forms.MainMenu();
+            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.labelUrl = new System.Windows.Forms.Label();
+            this.SuspendLayout();
+            // 
+            // mainMenu1
+            // 
+            this.mainMenu1.MenuItems.Add(this.menuItem1);
+            this.mainMenu1.MenuItems.Add(this.menuItem2);
+            // 
+            // menuItem1
+            // 
+            this.menuItem1.Text = "Save";
+            this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+            // 
+            // menuItem2
+            // 
+            this.menuItem2.Text = "Cancel";
+            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            // 
+            // textBox1
+            // 
+            this.textBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top 
+            | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this.textBox1.Location = new System.Drawing.Point(3, 36);
+            this.textBox1.Name = "textBox1";
+            this.textBox1.Size = new System.Drawing.Size(234, 21);
+            this.textBox1.TabIndex = 0;
+            // 
+            // labelUrl
+            // 
+            this.labelUrl.ForeColor = System.Drawing.SystemColors.ActiveCaptionText;
+            this.labelUrl.Location = new System.Drawing.Point(4, 10);
+            this.labelUrl.Name = "labelUrl";
+            this.labelUrl.Size = new System.Drawing.Size(100, 20);
+            this.labelUrl.Text = "URL:";
+            // 
+            // FormRAPTRSSPluginConfig
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.AutoScroll = true;
+            this.BackColor = System.Drawing.SystemColors.WindowFrame;
+            this.ClientSize = new System.Drawing.Size(240, 268);
+            this.Controls.Add(this.labelUrl);
+            this.Controls.Add(this.textBox1);
+            this.ForeColor = System.Drawing.SystemColors.ActiveCaptionText;
+            this.Menu = this.mainMenu1;
+            this.Name = "FormRAPTRSSPluginConfig";
+            this.Text = "FormRAPTRSSPluginConfig";
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+    
+        private System.ComponentModel.IContainer components = null;
+        private CultureInfo culture = CultureInfo.CurrentCulture;
+
+        public FormRAPTRSSPluginConfig(IPluginBase plugin)
+        {
+            InitializeComponent();
+            // This runs after InitializeComponent so the localized texts overwrite the designer's
+            // "Save" and "Cancel".
+            adjustCulture();
+            // The plug-in passed in must be a main instance, or the cast throws.
+            this.plugin = (main)plugin;
+            this.textBox1.Text = this.plugin.Url;
+        }
+
+        private void menuItem1_Click(object sender, EventArgs e)
+        {
+            // This only sets the address in memory, and the reader picks it up too. Writing it to
+            // the registry is left to SaveSettings.
+            plugin.Url = textBox1.Text;
+            Close();
+        }
+
+        private void adjustCulture()
+        {
+            // The base name must match the embedded resource. The second menu item uses the
+            // "Close" key, not "Cancel".
+            rm = new ResourceManager("SybeRenRSSPlugin.Language", typeof(FormRAPTRSSPluginConfig).Assembly);
+            menuItem1.Text = rm.GetString("Save", culture);
+            menuItem2.Text = rm.GetString("Close", culture);
+            Text = "RSS";
+        }
+
+        private void menuItem2_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+    }
+}
