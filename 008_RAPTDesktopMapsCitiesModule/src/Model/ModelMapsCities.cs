@@ -45,7 +45,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         }
         public Map UpdateMap(Map map, User userEditBy)
         {
-            map.Save("", userEditBy, Item.SaveType.UPDATE);
+            map.Save("", userEditBy, Item.SaveType.EDIT);
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
@@ -66,7 +66,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         }
         public Map SaveMap(Map map, User userSaveBy)
         {
-            map.Save("", userSaveBy, Item.SaveType.SAVE);
+            map.Save("", userSaveBy, Item.SaveType.NEW);
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
@@ -131,7 +131,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
 
         public Point UpdatePoint(Point point, User userEditBy)
         {
-            point.Save("",  userEditBy, Item.SaveType.UPDATE);
+            point.Save("",  userEditBy, Item.SaveType.EDIT);
 
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "point" };
@@ -141,7 +141,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         }
         public Point SavePoint(Point point, User userSaveBy)
         {
-            point.Save("", userSaveBy, Item.SaveType.SAVE);
+            point.Save("", userSaveBy, Item.SaveType.NEW);
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "point" };
