@@ -158,10 +158,9 @@ namespace SybeRenDataStructure
                 // is called.
                 parameters.Add(Convert.ToInt64(Category.Id));
                 parameters.Add(RegistrationMark);
-                // Licenses are joined with ", ", and the loader splits on ',' alone. A save
-                // followed by a load therefore adds a leading space to every license after the
-                // first.
-                parameters.Add(DrivingLicensesString);
+                // Licenses are joined with bare commas, as User keeps them, so the loader's
+                // Split(',') gives them back unchanged.
+                parameters.Add(string.Join(",", DrivingLicenses));
                 parameters.Add(KilometerReading);
                 parameters.Add(LastTechnicalControlDate);
                 parameters.Add(Insurance);
@@ -179,7 +178,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Type);
                 parameters.Add(Convert.ToInt64(Category.Id));
                 parameters.Add(RegistrationMark);
-                parameters.Add(DrivingLicensesString);
+                parameters.Add(string.Join(",", DrivingLicenses));
                 parameters.Add(KilometerReading);
                 parameters.Add(LastTechnicalControlDate);
                 parameters.Add(Insurance);

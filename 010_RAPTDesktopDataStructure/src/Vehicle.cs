@@ -180,7 +180,7 @@ namespace RAPTDesktopDataStructure
                 // Category must be set before saving; its id is sent in this position.
                 parameters.Add(Convert.ToInt64(Category.Id));
                 parameters.Add(RegistrationMark);
-                parameters.Add(DrivingLicensesString);
+                parameters.Add(string.Join(",", DrivingLicenses));
                 parameters.Add(KilometerReading);
                 // The date is sent as a DateTime object here, unlike the empty-string handling in
                 // TripPoint.
@@ -201,7 +201,7 @@ namespace RAPTDesktopDataStructure
                 parameters.Add(Type);
                 parameters.Add(Convert.ToInt64(Category.Id));
                 parameters.Add(RegistrationMark);
-                parameters.Add(DrivingLicensesString);
+                parameters.Add(string.Join(",", DrivingLicenses));
                 parameters.Add(KilometerReading);
                 parameters.Add(LastTechnicalControlDate);
                 parameters.Add(Insurance);
