@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    static class Gui
+    {
+        public static readonly string Feed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "feed.xml");
+        public static readonly string Missing = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "missing.xml");
+
+        /// <summary>
+        /// Runs action and closes every message box it shows; gives back their captions.
+        /// </summary>
+        public static List<string> ClosingMessageBoxes(Action action)
+        {
+            List<string> captions = new List<string>();
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                    {
+                        captions.Add(box.Text);
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return captions;
+        }
+
+        public static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().Last();
+        }
+
+        public static Control Find(Control parent, string name)
+        {
+            return parent.Controls.Find(name, true).Single();
+        }
+
+        public static void Click(Control parent, string name)
+        {
+            ((Button)Find(parent, name)).PerformClick();
+        }
+
+        /// <summary>
+        /// A click on the row, as the mouse gives it.
+        /// </summary>
+        public static void ClickRow(ListView list, int row)
+        {
+            list.Items[row].Selected = true;
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+        }
+    }
+}
