@@ -10,6 +10,7 @@ namespace Tests
     static class Gui
     {
         public static readonly string Feed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "feed.xml");
+        public static readonly string Track = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "track.txt");
         public static readonly string Missing = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "missing.xml");
 
         /// <summary>
@@ -32,6 +33,20 @@ namespace Tests
                 action();
             }
             return captions;
+        }
+
+        /// <summary>
+        /// Lets the window work until condition holds or the seconds are up.
+        /// </summary>
+        public static bool Wait(Func<bool> condition, double seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return condition();
         }
 
         public static T Open<T>() where T : Form
