@@ -59,11 +59,14 @@ namespace SqlServer
         void Define(string name, string fields)
         {
             Table table = new Table { Name = name };
-            table.Fields = fields.Split(' ').Select(f => new Column { Name = f.Substring(0, f.Length - 2), Type = f[f.Length - 1] }).ToList();
+            table.Fields = Columns(fields).ToList();
             table.Columns = Columns("id:i").Concat(table.Fields).Concat(Columns("createby:i createdate:d lasteditby:i lasteditdate:d valid:b")).ToList();
             tables[name] = table;
         }
 
+        /// <summary>
+        /// Columns written as "name:type name:type".
+        /// </summary>
         static IEnumerable<Column> Columns(string columns)
         {
             return columns.Split(' ').Select(c => new Column { Name = c.Substring(0, c.Length - 2), Type = c[c.Length - 1] });
