@@ -112,6 +112,7 @@ namespace Tests
             Assert.Equal(36, sec, 6);
             Assert.Equal("18° 30' 36'' S", Mobile.Point.DecimalDegtoDMSString(-18.51, true));
             Assert.Equal("0° 0' '' N", Desktop.Point.DecimalDegtoDMSString(0, true));
+            Assert.Equal(new[] { "0° 0' '' N", "0° 0' '' E" }, new[] { Mobile.Point.DecimalDegtoDMSString(0, true), Mobile.Point.DecimalDegtoDMSString(0, false) });
             Assert.Equal(-18.51, Desktop.Point.DMStoDecimalDeg(18, 30, 36, "W"), 10);
             Assert.Throws<ArgumentException>(() => Desktop.Point.DMStoDecimalDeg(1, 0, 0, "n"));
             Assert.Throws<ArgumentException>(() => Mobile.Point.DMStoDecimalDeg(1, 0, 0, "X"));

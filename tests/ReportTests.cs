@@ -83,6 +83,7 @@ namespace Tests
             Assert.Null(Cell(sheet, 19, 2));
             Assert.Equal(new[] { "Pecs", "Mohacs", "Szekszard" }, new[] { Cell(sheet, 30, 2), Cell(sheet, 32, 2), Cell(sheet, 34, 2) });
             Assert.Equal(new DateTime(2026, 5, 4, 10, 0, 0).ToString(), Cell(sheet, 32, 8));
+            Assert.Null(Cell(sheet, 34, 8));
             Assert.Equal("Trip record", Cell(sheet, 1, 1));
         }
 

@@ -144,8 +144,7 @@ namespace SybeRenDataStructure
 
         /// <summary>
         /// Splits the absolute value into whole degrees, whole minutes and remaining seconds.
-        /// Example: -10.51 gives 10° 30' 36'' S. An exact 0 is reported as W, since only positive
-        /// values give N or E.
+        /// Example: -10.51 gives 10° 30' 36'' S. Zero counts as N or E.
         /// </summary>
         public static string DecimalDegtoDMS(double decDeg, Boolean latitude,
                                      out int deg, out int min, out double sec, out String orientation)
@@ -164,11 +163,11 @@ namespace SybeRenDataStructure
 
             sec = dec;
 
-            if (decDeg > 0 && latitude == true)
+            if (decDeg >= 0 && latitude == true)
                 orientation = "N";
             else if (decDeg < 0 && latitude == true)
                 orientation = "S";
-            else if (decDeg > 0 && latitude != true)
+            else if (decDeg >= 0 && latitude != true)
                 orientation = "E";
             else
                 orientation = "W";

@@ -89,7 +89,7 @@ namespace RAPTDesktopReportGeneratorModule
                     // Wrapping the value as ="..." makes Excel store it as literal text. Without
                     // this, Excel would reparse the date string in its own locale and could
                     // reformat or misread it.
-                    xlWorkSheet.Cells[30 + 2 * i, 8] = "=\"" + trip.TripPoints[i].ThroughfareDateTime.ToString() + "\"";
+                    if (trip.TripPoints[i].ThroughfareDateTime != DateTime.MinValue) xlWorkSheet.Cells[30 + 2 * i, 8] = "=\"" + trip.TripPoints[i].ThroughfareDateTime.ToString() + "\"";
                 }
             }
             xlWorkBook.SaveAs(filename, Excel.XlFileFormat.xlWorkbookNormal , Type.Missing, Type.Missing, Type.Missing,
