@@ -56,6 +56,11 @@ namespace Tests
             get { return speed.TabPage.Controls.OfType<Label>().Last(); }
         }
 
+        Button Reload
+        {
+            get { return rss.TabPage.Controls.OfType<Button>().Single(); }
+        }
+
         ListView News
         {
             get { return rss.TabPage.Controls.OfType<ListView>().Single(); }
@@ -75,7 +80,7 @@ namespace Tests
         {
             Assert.Equal(new[] { "RSS", "Speed" }, host.Tabs.TabPages.Cast<TabPage>().Select(p => p.Text));
             rss.Url = Gui.Feed;
-            rss.TabPage.Controls.OfType<Button>().Single().PerformClick();
+            Reload.PerformClick();
 
             Assert.Equal(new[] { "New buses arrive", "Winter tyres", "Road works on route 6" }, News.Items.Cast<ListViewItem>().Select(i => i.Text));
             News.Items[2].Selected = true;
@@ -86,11 +91,11 @@ namespace Tests
         public void ABadFeedShowsTheErrorBoxAndClearsTheTab()
         {
             rss.Url = Gui.Feed;
-            rss.TabPage.Controls.OfType<Button>().Single().PerformClick();
+            Reload.PerformClick();
             News.Items[0].Selected = true;
             rss.Url = Gui.Missing;
 
-            Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => rss.TabPage.Controls.OfType<Button>().Single().PerformClick()));
+            Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => Reload.PerformClick()));
             Assert.Empty(News.Items);
             Assert.Equal("", rss.TabPage.Controls.OfType<TextBox>().Single().Text);
         }
@@ -115,7 +120,7 @@ namespace Tests
             config.Controls.OfType<TextBox>().Single().Text = Gui.Missing;
             config.Menu.MenuItems[1].PerformClick();
             Assert.Equal(Gui.Feed, rss.Url);
-            rss.TabPage.Controls.OfType<Button>().Single().PerformClick();
+            Reload.PerformClick();
             Assert.Equal(3, News.Items.Count);
         }
 

@@ -64,16 +64,16 @@ namespace Records
             Console.WriteLine("Mobile trip " + mobile.Id + ": " + mobile.DriverName + ", " + mobile.StartPoint + " - " + mobile.EndPoint + ", " + mobile.TripPoints.Count + " points, path log " + mobile.PathLog.Count);
 
             ReportGenerator reports = new ReportGenerator();
-            Report(() => reports.TripRecord(trip, Path.Combine(output, "trip.xls"), true), Path.Combine(output, "trip.xls"));
-            Report(() => reports.MaintainanceRecord(vehicle, vehicle.Maintainances[0], Path.Combine(output, "maintenance.xls")), Path.Combine(output, "maintenance.xls"));
-            Report(() => reports.TripsFiltred(new List<Trip> { trip }, Path.Combine(output, "trips.xls")), Path.Combine(output, "trips.xls"));
+            Report(file => reports.TripRecord(trip, file, true), Path.Combine(output, "trip.xls"));
+            Report(file => reports.MaintainanceRecord(vehicle, vehicle.Maintainances[0], file), Path.Combine(output, "maintenance.xls"));
+            Report(file => reports.TripsFiltred(new List<Trip> { trip }, file), Path.Combine(output, "trips.xls"));
         }
 
-        static void Report(Action report, string file)
+        static void Report(Action<string> report, string file)
         {
             try
             {
-                report();
+                report(file);
             }
             catch (Win32Exception)
             {

@@ -35,7 +35,8 @@ namespace SqlServer
     public class Database
     {
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
-        static readonly DateTime Zero = new DateTime(1900, 1, 1);
+        /// <summary>SQL Server's datetime epoch.</summary>
+        internal static readonly DateTime Zero = new DateTime(1900, 1, 1);
 
         readonly Dictionary<string, Table> tables = new Dictionary<string, Table>();
         readonly Dictionary<string, long> updateMarks = new Dictionary<string, long>();

@@ -13,7 +13,6 @@ namespace SqlServer
     public class TdsServer
     {
         const int PacketSize = 4096;
-        static readonly DateTime Zero = new DateTime(1900, 1, 1);
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         readonly TcpListener listener;
@@ -272,7 +271,7 @@ namespace SqlServer
                         // days since 1900-01-01 and the time of day in 1/300 s
                         DateTime time = (DateTime)value;
                         long ticks = (long)Math.Round(time.TimeOfDay.Ticks * 300.0 / TimeSpan.TicksPerSecond);
-                        int days = (int)(time.Date - Zero).TotalDays;
+                        int days = (int)(time.Date - Database.Zero).TotalDays;
                         if (ticks >= 300L * 86400)
                         {
                             days++;
@@ -309,7 +308,7 @@ namespace SqlServer
                     if (type == 0x68)
                         return r.ReadByte() != 0;
                     int days = r.ReadInt32();
-                    return Zero.AddDays(days).AddTicks((long)Math.Round(r.ReadUInt32() * (double)TimeSpan.TicksPerSecond / 300));
+                    return Database.Zero.AddDays(days).AddTicks((long)Math.Round(r.ReadUInt32() * (double)TimeSpan.TicksPerSecond / 300));
                 case 0xE7:
                 case 0xA5:
                     ushort maxLength = r.ReadUInt16();
