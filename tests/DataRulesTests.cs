@@ -30,7 +30,7 @@ namespace Tests
             Assert.Equal(new DateTime(1900, 1, 1), loaded.ApprovedDateTime);
             Assert.Equal(new DateTime(1900, 1, 1), loaded.FinishedDateTime);
             ulong lastStop = loaded.TripPoints[2].Id;
-            object stored = SqlDbConnection.DbConnection.GetInstance().DoExecProcedureDict("trippoints_sel_sp", "'ONE'", lastStop.ToString())[0]["throughfaredatetime"];
+            object stored = SqlDbConnection.DbConnection.GetInstance().DoExecProcedureDict("trippoints_sel_sp", "ONE", lastStop.ToString())[0]["throughfaredatetime"];
             Assert.Equal(new DateTime(1900, 1, 1), stored);
             Assert.Equal(DateTime.MinValue, Desktop.TripPoint.LoadFromDb(lastStop, "", 0).ThroughfareDateTime);
             Assert.Equal(DateTime.MinValue, Mobile.TripPoint.LoadFromDb(lastStop, "", 0).ThroughfareDateTime);

@@ -77,11 +77,13 @@ namespace SqlDbConnectionMobile
 		public DataTable DoExecProcedure(String procedure, params String[] parameters)
 		{
 		  String command = "exec "+procedure;
+		  Command = new SqlCommand();
 		  for (int i = 0; i < parameters.Length; i++)
 		    {
 		      if (i > 0)
 		        command += ",";
-		      command += ' ' + parameters[i];
+		      command += " @" + i.ToString();
+		      Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
 		    }
 		  return DoCommand(command);
 		}
@@ -125,11 +127,13 @@ namespace SqlDbConnectionMobile
 		public List<List<Object>> DoExecProcedureList(String procedure, params String[] parameters)
 		{
 		  String command = "exec "+procedure;
+		  Command = new SqlCommand();
 		  for (int i = 0; i < parameters.Length; i++)
 		    {
 		      if (i > 0)
 		        command += ",";
-		      command += ' ' + parameters[i];
+		      command += " @" + i.ToString();
+		      Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
 		    }
 		  return DoCommandList(command);
 		}
@@ -173,11 +177,13 @@ namespace SqlDbConnectionMobile
 		public List<Dictionary<String, Object>> DoExecProcedureDict(String procedure, params String[] parameters)
 		{
 		  String command = "exec "+procedure;
+		  Command = new SqlCommand();
 		  for (int i = 0; i < parameters.Length; i++)
 		    {
 		      if (i > 0)
 		        command += ",";
-		      command += ' ' + parameters[i];
+		      command += " @" + i.ToString();
+		      Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
 		    }
 		  return DoCommandDict(command);
 		}

@@ -210,10 +210,9 @@ namespace SybeRenDataStructure
 
             //tripPonts
             auxTrip.TripPoints = new List<TripPoint>();
-            // The first argument carries its own quotes because these values reach the procedure
-            // as text. The middle "0" fills the id slot, which is unused in this mode, and the
-            // trip id selects the rows.
-            string[] parameters2 = new string[] { "'ALL_ID_FORTRIP'", "0", id.ToString() };
+            // The values reach the procedure as parameters. The middle "0" fills the id slot,
+            // which is unused in this mode, and the trip id selects the rows.
+            string[] parameters2 = new string[] { "ALL_ID_FORTRIP", "0", id.ToString() };
             rows = _og.DoExecProcedureDict("trippoints_sel_sp", parameters2);
             foreach (Dictionary<string, object> row in rows)
             {
@@ -225,7 +224,7 @@ namespace SybeRenDataStructure
 
             //pathLogPoints
             auxTrip.PathLog = new List<PathLogPoint>();
-            string[] parameters3 = new string[] { "'ALL_ID_FORTRIP'", "0", id.ToString() };
+            string[] parameters3 = new string[] { "ALL_ID_FORTRIP", "0", id.ToString() };
             rows = _og.DoExecProcedureDict("pathlog_sel_sp", parameters3);
             foreach (Dictionary<string, object> row in rows)
             {

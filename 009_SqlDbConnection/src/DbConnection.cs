@@ -83,6 +83,7 @@ namespace SqlDbConnection
         public DataTable DoExecProcedure(string procedure, params string[] parameters) {
 
             string command = "exec " + procedure;
+            Command = new SqlCommand();
 
             for (int i = 0; i < parameters.Length;i++ ) {
 
@@ -90,7 +91,8 @@ namespace SqlDbConnection
                     command += ",";
                 }
 
-                command += " " + parameters[i];
+                command += " @" + i.ToString();
+                Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
             }
 
             return DoCommand(command);
@@ -143,6 +145,7 @@ namespace SqlDbConnection
         public List<List<object>> DoExecProcedureList(string procedure, params string[] parameters)
         {
             string command = "exec " + procedure;
+            Command = new SqlCommand();
 
             for (int i = 0; i < parameters.Length; i++)
             {
@@ -152,7 +155,8 @@ namespace SqlDbConnection
                     command += ",";
                 }
 
-                command += " " + parameters[i];
+                command += " @" + i.ToString();
+                Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
             }
 
             return DoCommandList(command);
@@ -205,6 +209,7 @@ namespace SqlDbConnection
         public List<Dictionary<string,object>> DoExecProcedureDict(string procedure, params string[] parameters)
         {
             string command = "exec " + procedure;
+            Command = new SqlCommand();
 
             for (int i = 0; i < parameters.Length; i++)
             {
@@ -214,7 +219,8 @@ namespace SqlDbConnection
                     command += ",";
                 }
 
-                command += " " + parameters[i];
+                command += " @" + i.ToString();
+                Command.Parameters.AddWithValue("@" + i.ToString(), parameters[i]);
             }
 
             return DoCommandDict(command);

@@ -124,9 +124,8 @@ namespace RAPTDesktopDataStructure
 
             List<TripPoint> TPPoints = new List<TripPoint>();
 
-            // The first value keeps its SQL quotes and is passed as text; the parameters are
-            // matched by position with trantype, id and trip id.
-            String[] TPPointsParams = {"'ALL_ID_FORTRIP'","0",id.ToString()};
+            // The parameters are matched by position with trantype, id and trip id.
+            String[] TPPointsParams = {"ALL_ID_FORTRIP","0",id.ToString()};
 
             Results=DB.DoExecProcedureDict("trippoints_sel_sp", TPPointsParams);
             foreach (Dictionary<String, Object> row in Results)
@@ -140,7 +139,7 @@ namespace RAPTDesktopDataStructure
 
             List<PathLogPoint> PLPoints = new List<PathLogPoint>();
 
-            String[] PLPointsParams = { "'ALL_ID_FORTRIP'", "0", id.ToString() };
+            String[] PLPointsParams = { "ALL_ID_FORTRIP", "0", id.ToString() };
 
             Results = DB.DoExecProcedureDict("pathlog_sel_sp", PLPointsParams);
             foreach (Dictionary<String, Object> row in Results)

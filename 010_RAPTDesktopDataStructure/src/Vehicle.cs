@@ -141,9 +141,8 @@ namespace RAPTDesktopDataStructure
                 Convert.ToBoolean(rv[0]["valid"]) );
             //load list of maintenances
             List<VehicleMaintainance> maintainances = new List<VehicleMaintainance>();
-            // Positional string arguments for the maintenance query; the trantype keeps its quotes
-            // because the values are passed as text.
-            string[] parameters = { "'ALLFORVEHICLE_ID'", "0", Convert.ToUInt64(rv[0]["id"]).ToString() };
+            // Positional string arguments for the maintenance query.
+            string[] parameters = { "ALLFORVEHICLE_ID", "0", Convert.ToUInt64(rv[0]["id"]).ToString() };
             // rv is reused here, so the vehicle row is no longer reachable after this call.
             rv = db.DoExecProcedureDict("vehiclemaintainance_sel_sp", parameters);
             foreach (Dictionary<string, object> dictionary in rv)

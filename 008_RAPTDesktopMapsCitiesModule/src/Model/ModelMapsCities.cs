@@ -19,7 +19,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
 
             // Only ids are selected here; each map is then loaded separately, giving one extra
             // query per map.
-            string[] parameters = new string[] { "'ALL_ID'" };
+            string[] parameters = new string[] { "ALL_ID" };
             List<Dictionary<string, object>> items = connection.DoExecProcedureDict("map_sel_sp", parameters);
             foreach (Dictionary<string, object> item in items)
             {
@@ -33,7 +33,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         {
             List<Map> maps = new List<Map>();
 
-            string[] parameters = new string[] { "'ALL_ID'" };
+            string[] parameters = new string[] { "ALL_ID" };
             List<Dictionary<string, object>> items = connection.DoExecProcedureDict("map_sel_sp", parameters);
             foreach (Dictionary<string, object> item in items)
             {
@@ -56,7 +56,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         public Map DeleteMap(Map map)
         {
             //Delete map
-            connection.DoExecProcedureDict("map_save_sp", new string[] { "'DELETE'", map.Id.ToString(), "''", "0", "0", "0","0","null" });
+            connection.DoExecProcedureDict("map_save_sp", new string[] { "DELETE", map.Id.ToString(), "", "0", "0", "0","0" });
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
@@ -100,7 +100,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
         {
             List<Point> points = new List<Point>();
 
-            string[] parameters = new string[] { "'ALL_ID'" };
+            string[] parameters = new string[] { "ALL_ID" };
             List<Dictionary<string, object>> items = connection.DoExecProcedureDict("point_sel_sp", parameters);
             foreach (Dictionary<string, object> item in items)
             {
@@ -118,9 +118,8 @@ namespace RAPTDesktopMapsCitiesModule.Model
         {
             List<Point> points = new List<Point>();
 
-            // Text parameters carry their own quotes ("'ALL_ID_ONMAP'", "''") while numbers go
-            // bare, so the map id is appended unquoted.
-            string[] parameters = new string[] { "'ALL_ID_ONMAP'", "0", "''", map.Id.ToString() };
+            // Every value, text or number, is passed as a parameter; the map id is the fourth.
+            string[] parameters = new string[] { "ALL_ID_ONMAP", "0", "", map.Id.ToString() };
             List<Dictionary<string, object>> items = connection.DoExecProcedureDict("point_sel_sp", parameters);
             foreach (Dictionary<string, object> item in items)
             {
@@ -168,9 +167,8 @@ namespace RAPTDesktopMapsCitiesModule.Model
         {
             Point point = null;
 
-            // The name is doubled on single quotes and wrapped in quotes because it is passed as
-            // SQL literal text; a null name is sent as an empty literal.
-            string[] parameters = new string[] { "'ONE_POINT_ID'", "0", "'" + (pointname ?? "").Replace("'", "''") + "'"};
+            // The name is passed as a parameter; a null name is sent as an empty text.
+            string[] parameters = new string[] { "ONE_POINT_ID", "0", pointname ?? ""};
             List<Dictionary<string, object>> items = connection.DoExecProcedureDict("point_sel_sp", parameters);
             // Returns null when no point has that name; with several matches only the first row is
             // used.
