@@ -64,7 +64,8 @@ namespace Tests
         public void ReloadShowsTheChannelAndItsItemsNewestFirst()
         {
             FormRAPTDesktopRSSReader reader = OpenReader(Gui.Feed);
-            Gui.Click(reader, "buttonReload");
+            // The pubDates are English whatever the user's culture.
+            Assert.Empty(Gui.ClosingMessageBoxes(() => Gui.InCulture("th-TH", () => Gui.Click(reader, "buttonReload"))));
 
             Assert.Equal("Title: Fleet news", Gui.Find(reader, "labelTitle").Text);
             Assert.Equal("Language: en", Gui.Find(reader, "labelLanguage").Text);
@@ -122,13 +123,15 @@ namespace Tests
             plugin.SaveSettings();
         }
 
-        [Fact]
-        public void AFeedThatCannotBeReadShowsTheErrorBoxAndClearsTheWindow()
+        [Theory]
+        [InlineData("missing.xml")]
+        [InlineData("notrss.xml")]
+        public void AFeedThatCannotBeReadShowsTheErrorBoxAndClearsTheWindow(string file)
         {
             FormRAPTDesktopRSSReader reader = OpenReader(Gui.Feed);
             Gui.Click(reader, "buttonReload");
             Gui.ClickRow((ListView)Gui.Find(reader, "listViewNews"), 0);
-            host.Plugin.Url = Gui.Missing;
+            host.Plugin.Url = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file);
 
             Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => Gui.Click(reader, "buttonReload")));
             Assert.Equal("Title: ", Gui.Find(reader, "labelTitle").Text);

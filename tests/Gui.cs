@@ -14,6 +14,23 @@ namespace Tests
         public static readonly string Missing = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "missing.xml");
 
         /// <summary>
+        /// Runs action under the named current culture.
+        /// </summary>
+        public static void InCulture(string name, Action action)
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
         /// Runs action and closes every message box it shows; gives back their captions.
         /// </summary>
         public static List<string> ClosingMessageBoxes(Action action)

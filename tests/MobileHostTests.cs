@@ -80,20 +80,23 @@ namespace Tests
         {
             Assert.Equal(new[] { "RSS", "Speed" }, host.Tabs.TabPages.Cast<TabPage>().Select(p => p.Text));
             rss.Url = Gui.Feed;
-            Reload.PerformClick();
+            // The pubDates are English whatever the user's culture.
+            Assert.Empty(Gui.ClosingMessageBoxes(() => Gui.InCulture("th-TH", () => Reload.PerformClick())));
 
             Assert.Equal(new[] { "New buses arrive", "Winter tyres", "Road works on route 6" }, News.Items.Cast<ListViewItem>().Select(i => i.Text));
             News.Items[2].Selected = true;
             Assert.Equal("Expect delays near Szekszard.", rss.TabPage.Controls.OfType<TextBox>().Single().Text);
         }
 
-        [Fact]
-        public void ABadFeedShowsTheErrorBoxAndClearsTheTab()
+        [Theory]
+        [InlineData("missing.xml")]
+        [InlineData("notrss.xml")]
+        public void ABadFeedShowsTheErrorBoxAndClearsTheTab(string file)
         {
             rss.Url = Gui.Feed;
             Reload.PerformClick();
             News.Items[0].Selected = true;
-            rss.Url = Gui.Missing;
+            rss.Url = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file);
 
             Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => Reload.PerformClick()));
             Assert.Empty(News.Items);
@@ -163,6 +166,16 @@ namespace Tests
         }
 
         [Fact]
+        public void StandingStillShowsZeroAndAFixWithNoTimePassedShowsNoNewSpeed()
+        {
+            Fix(46.21, 18, 0);
+            Fix(46.21, 18, 1);
+            Assert.Equal("0 km/h", SpeedLabel.Text);
+            Fix(46.21 + DegreesPerKm, 18, 1);
+            Assert.Equal("0 km/h", SpeedLabel.Text);
+        }
+
+        [Fact]
         public void TheColourBandsChangeAbove50And90And130()
         {
             double latitude = 46;
@@ -197,8 +210,7 @@ namespace Tests
         {
             speed.Enabled = false;
             host.Close();
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\SybeRenGpsSpeed", true);
-            Assert.Equal("False", key.GetValue("enabled"));
+            Assert.Equal("False", Registry.CurrentUser.OpenSubKey(@"Software\SybeRenGpsSpeed").GetValue("enabled"));
             try
             {
                 GpsReceiver receiver = new GpsReceiver(Track);
@@ -212,7 +224,7 @@ namespace Tests
             }
             finally
             {
-                key.SetValue("enabled", "True");
+                Registry.CurrentUser.OpenSubKey(@"Software\SybeRenGpsSpeed", true).SetValue("enabled", "True");
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace RAPTDesktopRSSPlugin
@@ -74,6 +75,8 @@ namespace RAPTDesktopRSSPlugin
                 rssDoc = new XmlDocument();
 
                 rssDoc.Load(rssReader);
+                Rss = null;
+                Channel = null;
 
                 // This local hides the Items property. The property is replaced only after all
                 // items are collected and sorted.
@@ -104,9 +107,10 @@ namespace RAPTDesktopRSSPlugin
                     }
                 }
 
-                // Newest first, because y is compared to x. An item without a parsable pubDate
-                // throws and fails the whole reload.
-                Items.Sort( (x,y) => { return DateTime.Parse(y["pubDate"].InnerText).CompareTo(DateTime.Parse(x["pubDate"].InnerText)); } );
+                // Newest first, because y is compared to x. The pubDate is read in the invariant
+                // culture, as feeds write it; an item without a parsable pubDate throws and fails
+                // the whole reload.
+                Items.Sort( (x,y) => { return DateTime.Parse(y["pubDate"].InnerText, CultureInfo.InvariantCulture).CompareTo(DateTime.Parse(x["pubDate"].InnerText, CultureInfo.InvariantCulture)); } );
 
                 this.Items = Items;
             }
@@ -121,6 +125,11 @@ namespace RAPTDesktopRSSPlugin
                 Items = new List<XmlNode>();
 
                 throw new Exception("Error in reading rss");
+            }
+            finally
+            {
+                if (rssReader != null)
+                    rssReader.Close();
             }
         }
     }

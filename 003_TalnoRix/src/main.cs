@@ -88,6 +88,7 @@ namespace TalnoRix
                 this.Enabled = bool.Parse(rk.GetValue("enabled").ToString());
             else
                 this.Enabled = true;
+            rk.Close();
 
             // The observer is registered only at load time, so changing Enabled afterwards does
             // not subscribe or unsubscribe.
@@ -146,6 +147,7 @@ namespace TalnoRix
             // Stored as the text "True" or "False", which is the form Init reads back with
             // bool.Parse.
             rk.SetValue("enabled", Enabled.ToString());
+            rk.Close();
         }
 
         public void buttonReset_click(Object sender, EventArgs e)
@@ -175,7 +177,8 @@ namespace TalnoRix
 
         private void SetSpeedAndPosition(GpsPosition position)
         {
-            if (this.lastPositon != null)
+            // A fix with no time passed since the last one gives no speed.
+            if (this.lastPositon != null && position.Time > this.lastPositon.Time)
             {
                 // Great-circle distance in kilometres between the previous fix and this one; with
                 // the time gap in hours below, the ratio is km/h.
@@ -183,8 +186,6 @@ namespace TalnoRix
                 TimeSpan difference = position.Time - this.lastPositon.Time;
                 double time = difference.TotalHours;
 
-                // If two fixes carry the same timestamp, time is zero and the division yields
-                // infinity or NaN, which the int cast does not reject.
                 this.speed = (int)Math.Round(length / time);
 
                 labelSpeed.Text = speed.ToString() + " km/h";
@@ -210,9 +211,9 @@ namespace TalnoRix
             double theta = lon1 - lon2;
             // Spherical law of cosines: the cosine of the central angle between the two points.
             double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-            // Rounding can push dist slightly above 1 for identical or very close points, and Acos
-            // then returns NaN.
-            dist = Math.Acos(dist);
+            // Rounding can push dist slightly above 1 for identical or very close points; the clamp
+            // keeps Acos from returning NaN.
+            dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, dist)));
             dist = rad2deg(dist);
             // Degrees of arc times 60 gives nautical miles, and times 1.1515 gives statute miles;
             // e.g. 1 degree is 69.09 miles, or about 111.2 km after the 'K' conversion.

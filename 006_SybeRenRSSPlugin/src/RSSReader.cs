@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace SybeRenRSSPlugin
@@ -64,11 +65,13 @@ namespace SybeRenRSSPlugin
                         rssDoc = new XmlDocument();
                         rssDoc.XmlResolver = null;
                         rssDoc.Load(rssReader);
+                        Rss = null;
+                        Channel = null;
 
                         List<XmlNode> tempList = new List<XmlNode>();
 
-                        // If several children match, the last one wins. If none match on a first
-                        // load, Rss stays null and the next loop throws.
+                        // If several children match, the last one wins. If none match, Rss stays
+                        // null and the next loop throws.
                         for (int i = 0; i < rssDoc.ChildNodes.Count; i++)
                         {
                             if (rssDoc.ChildNodes[i].Name == "rss")
@@ -98,11 +101,11 @@ namespace SybeRenRSSPlugin
 
                         // Sorts descending by comparing y to x, so an item dated the 3rd comes
                         // before one dated the 1st. Every item needs a pubDate that DateTime.Parse
-                        // accepts under the current culture. Otherwise the sort throws and the
+                        // accepts in the invariant culture. Otherwise the sort throws and the
                         // catch below handles it.
                         tempList.Sort(delegate(XmlNode x, XmlNode y)
                         {
-                            return DateTime.Parse(y["pubDate"].InnerText).CompareTo(DateTime.Parse(x["pubDate"].InnerText));
+                            return DateTime.Parse(y["pubDate"].InnerText, CultureInfo.InvariantCulture).CompareTo(DateTime.Parse(x["pubDate"].InnerText, CultureInfo.InvariantCulture));
                         });
 
                         // Items is replaced only after parsing and sorting have both succeeded.
@@ -116,6 +119,11 @@ namespace SybeRenRSSPlugin
                         Channel = null;
                         Items = new List<XmlNode>();
                         throw new Exception("Error in reading rss");
+                    }
+                    finally
+                    {
+                        if (rssReader != null)
+                            rssReader.Close();
                     }
                 }
     }

@@ -128,6 +128,7 @@ namespace SybeRenRSSPlugin
                 // With no stored values, the defaults are an empty address and enabled.
                 Enabled = true;
             }
+            regRapt.Close();
 
             TabPage = new TabPage();
             TabPage.Text = "RSS";
@@ -191,6 +192,7 @@ namespace SybeRenRSSPlugin
             // Enabled is stored as "True" or "False" text, which is what Init parses.
             regRapt.SetValue("enabled", Enabled.ToString());
             regRapt.SetValue("url", Url);
+            regRapt.Close();
         }
         public void buttonReload_click(object sender, EventArgs e)
         {
