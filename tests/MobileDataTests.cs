@@ -25,6 +25,7 @@ namespace Tests
         {
             User user = new User { Login = "bela", Surname = "Nagy", Name = "Bela", PhoneNo = "+36 1 234", Dispatcher = true };
             user.DrivingLicense = new List<string> { "B", "D" };
+            user.Picture = Db.Picture(System.Drawing.Color.Blue);
             user.Save("", admin, SaveType.NEW);
             user.Street = "Fo utca";
             user.Save("", admin, SaveType.EDIT);
@@ -35,6 +36,8 @@ namespace Tests
             Assert.Equal("B, D", loaded.DrivingLicensesString);
             Assert.Null(loaded.Picture);
             Assert.True(loaded.Contains("234"));
+            // The picture goes in with the new user and stays through the mobile edit.
+            Assert.Equal(8, RAPTDesktopDataStructure.User.LoadFromDb(user.Id, "", 0).Picture.Width);
         }
 
         [Fact]

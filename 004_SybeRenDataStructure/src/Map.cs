@@ -107,6 +107,7 @@ namespace SybeRenDataStructure
 
             if (ms.Length > 0)
             {
+                ms.Seek(0, SeekOrigin.Begin);
                 return new Bitmap(ms);
             }
             else

@@ -419,9 +419,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Dispatcher == true ? 1 : 0);
                 parameters.Add(Driver == true ? 1 : 0);
                 parameters.Add(Password);
-                // A null image is always passed, so an empty byte array is stored whatever Picture
-                // holds.
-                parameters.Add(GetImageBytes(null));
+                parameters.Add(GetImageBytes(Picture));
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id)); 
 

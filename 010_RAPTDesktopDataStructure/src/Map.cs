@@ -61,6 +61,7 @@ namespace RAPTDesktopDataStructure
             bw.Write(input);
             if (ms.Length > 0)
             {
+                ms.Seek(0, SeekOrigin.Begin);
                 return Image.FromStream(ms);
             }
             return null;

@@ -28,7 +28,7 @@ namespace RAPTDesktopDataStructure
         public double Longitude { get; set; }
 
         /// <summary>
-        /// Radius of circle in meters
+        /// Radius of circle in kilometres
         /// </summary>
         public float Circle { get; set; }
 
@@ -243,7 +243,7 @@ namespace RAPTDesktopDataStructure
         /// </summary>
         public void GetDecimalDegCircle(out double x, out double y)
         {
-            // Dividing by 111.12, the kilometres in one degree of latitude, gives degrees only if
+            // Dividing by 111.12, the kilometres in one degree of latitude, gives degrees, since
             // Circle is in kilometres. The latitude step y is constant. The longitude step x grows
             // by 1/cos(latitude) and is unbounded near the poles, for example about twice y at
             // 60°.

@@ -385,15 +385,16 @@ namespace RAPTDesktopDataStructure
         /// <returns>Returns image from these bytes</returns>
         protected static Image GetImageFromBytes(byte[] input)
         {
-            // The bytes are written into the stream before reading. An empty array leaves the
-            // length at 0 and gives null. Image.FromStream needs its stream to stay open for the
-            // life of the image, so the stream is not disposed here.
+            // The bytes are written into the stream and it is rewound before reading. An empty
+            // array leaves the length at 0 and gives null. Image.FromStream needs its stream to
+            // stay open for the life of the image, so the stream is not disposed here.
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.IO.BinaryWriter bwBinaryWriter = new System.IO.BinaryWriter(ms);
             bwBinaryWriter.Write(input);
 
             if (ms.Length > 0)
             {
+                ms.Seek(0, System.IO.SeekOrigin.Begin);
                 return Image.FromStream(ms);
             }
             else return null;
