@@ -3,9 +3,8 @@ namespace MD5
     public class Md5 {
         public static string HashString(string Value)    {
             System.Security.Cryptography.MD5CryptoServiceProvider md5  = new System.Security.Cryptography.MD5CryptoServiceProvider();
-            // ASCII encoding turns every non-ASCII character into '?', so texts that differ only
-            // there get the same hash.
-            byte[] _byte = System.Text.Encoding.ASCII.GetBytes(Value);
+            // UTF-8 keeps every character, and gives an ASCII text the same bytes as ASCII does.
+            byte[] _byte = System.Text.Encoding.UTF8.GetBytes(Value);
             _byte = md5.ComputeHash(_byte);
             string sOut = "";
             for (int i = 0; i < _byte.Length; i++)
