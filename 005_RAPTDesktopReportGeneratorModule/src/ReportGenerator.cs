@@ -206,7 +206,8 @@ namespace RAPTDesktopReportGeneratorModule
             }
 
             // This is the only report that catches a failed save. After the message, the workbook
-            // is still closed and Process.Start still tries to open the file name.
+            // is still closed, but the file is opened only when it was written.
+            bool saved = true;
             try
             {
                 xlWorkBook.SaveAs(filename, Excel.XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, Type.Missing,
@@ -216,6 +217,7 @@ namespace RAPTDesktopReportGeneratorModule
             catch
             {
                 MessageBox.Show(rm.GetString("ErrorInWritingFile", culture), rm.GetString("Error", culture));
+                saved = false;
             }
 
             xlWorkBook.Close(false, null, null);
@@ -225,7 +227,7 @@ namespace RAPTDesktopReportGeneratorModule
             this.releaseObject(xlWorkSheet);
             this.releaseObject(xlExcel);
 
-            System.Diagnostics.Process.Start(filename);
+            if (saved) System.Diagnostics.Process.Start(filename);
         }
     }
 }
