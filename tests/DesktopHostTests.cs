@@ -131,7 +131,7 @@ namespace Tests
             FormRAPTDesktopRSSReader reader = OpenReader(Gui.Feed);
             Gui.Click(reader, "buttonReload");
             Gui.ClickRow((ListView)Gui.Find(reader, "listViewNews"), 0);
-            host.Plugin.Url = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file);
+            host.Plugin.Url = Gui.Data(file);
 
             Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => Gui.Click(reader, "buttonReload")));
             Assert.Equal("Title: ", Gui.Find(reader, "labelTitle").Text);

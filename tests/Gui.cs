@@ -9,9 +9,17 @@ namespace Tests
 {
     static class Gui
     {
-        public static readonly string Feed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "feed.xml");
-        public static readonly string Track = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "track.txt");
-        public static readonly string Missing = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "missing.xml");
+        public static readonly string Feed = Data("feed.xml");
+        public static readonly string Track = Data("track.txt");
+        public static readonly string Missing = Data("missing.xml");
+
+        /// <summary>
+        /// The full path of a file in the tests' data folder.
+        /// </summary>
+        public static string Data(string file)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file);
+        }
 
         /// <summary>
         /// Runs action under the named current culture.

@@ -96,7 +96,7 @@ namespace Tests
             rss.Url = Gui.Feed;
             Reload.PerformClick();
             News.Items[0].Selected = true;
-            rss.Url = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", file);
+            rss.Url = Gui.Data(file);
 
             Assert.Equal(new[] { "Error" }, Gui.ClosingMessageBoxes(() => Reload.PerformClick()));
             Assert.Empty(News.Items);
