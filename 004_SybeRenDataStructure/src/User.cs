@@ -446,7 +446,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Dispatcher == true ? 1 : 0);
                 parameters.Add(Driver == true ? 1 : 0);
                 parameters.Add(Password);
-                parameters.Add(GetImageBytes(null));
+                parameters.Add(GetImageBytes(Picture));
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
 

@@ -119,7 +119,7 @@ namespace SqlServer
                 row = Find(table, args);
             for (int i = 0; i < table.Fields.Count; i++)
             {
-                // EDIT_MOB keeps the stored picture: the mobile side never has one to send.
+                // EDIT_MOB keeps the stored picture: a user loaded on the mobile side holds none to send back.
                 if (trantype != "EDIT_MOB" || table.Fields[i].Name != "Picture")
                     row[table.Fields[i].Name] = Store(args[i + 2], table.Fields[i].Type);
             }
