@@ -23,7 +23,7 @@ namespace TalnoRix
         private Label labelSpeed;
         private Label labelAvg;
         private int speed;
-        private GpsPosition lastPositon;
+        private GpsPosition lastPosition;
         private bool _enabled;
         private TabPage _tabPage;
         private string _name;
@@ -178,12 +178,12 @@ namespace TalnoRix
         private void SetSpeedAndPosition(GpsPosition position)
         {
             // A fix with no time passed since the last one gives no speed.
-            if (this.lastPositon != null && position.Time > this.lastPositon.Time)
+            if (this.lastPosition != null && position.Time > this.lastPosition.Time)
             {
                 // Great-circle distance in kilometres between the previous fix and this one; with
                 // the time gap in hours below, the ratio is km/h.
-                double length = distance(this.lastPositon.Latitude, this.lastPositon.Longitude, position.Latitude, position.Longitude, 'K');
-                TimeSpan difference = position.Time - this.lastPositon.Time;
+                double length = distance(this.lastPosition.Latitude, this.lastPosition.Longitude, position.Latitude, position.Longitude, 'K');
+                TimeSpan difference = position.Time - this.lastPosition.Time;
                 double time = difference.TotalHours;
 
                 this.speed = (int)Math.Round(length / time);
@@ -201,9 +201,9 @@ namespace TalnoRix
                 else
                     labelSpeed.ForeColor = Color.White;
             }
-            // Runs on every fix, including the first, so the first fix only seeds lastPositon and
+            // Runs on every fix, including the first, so the first fix only seeds lastPosition and
             // shows no speed.
-            this.lastPositon = position;
+            this.lastPosition = position;
         }
 
         private double distance(double lat1, double lon1, double lat2, double lon2, char unit)

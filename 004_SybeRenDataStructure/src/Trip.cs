@@ -179,10 +179,10 @@ namespace SybeRenDataStructure
         /// </summary>
         public static Trip LoadFromDb(ulong id, string ConnectionString, int TreeDepth)
         {
-            DbConnection _og = DbConnection.GetInstance(ConnectionString);
+            DbConnection dbConnection = DbConnection.GetInstance(ConnectionString);
 
             // Throws "No record found" when the id does not exist.
-            List<Dictionary<string, object>> rows = _og.DoCommandDict(@"EXEC trip_sel_sp @trantype = 'ONE',	@id = " + id.ToString());
+            List<Dictionary<string, object>> rows = dbConnection.DoCommandDict(@"EXEC trip_sel_sp @trantype = 'ONE',	@id = " + id.ToString());
             if (rows.Count == 0)
             {
                 throw new Exception("No record found");
@@ -213,7 +213,7 @@ namespace SybeRenDataStructure
             // The values reach the procedure as parameters. The middle "0" fills the id slot,
             // which is unused in this mode, and the trip id selects the rows.
             string[] parameters2 = new string[] { "ALL_ID_FORTRIP", "0", id.ToString() };
-            rows = _og.DoExecProcedureDict("trippoints_sel_sp", parameters2);
+            rows = dbConnection.DoExecProcedureDict("trippoints_sel_sp", parameters2);
             foreach (Dictionary<string, object> row in rows)
             {
                 // Points are added in the order the procedure returns them. StartPoint and
@@ -225,7 +225,7 @@ namespace SybeRenDataStructure
             //pathLogPoints
             auxTrip.PathLog = new List<PathLogPoint>();
             string[] parameters3 = new string[] { "ALL_ID_FORTRIP", "0", id.ToString() };
-            rows = _og.DoExecProcedureDict("pathlog_sel_sp", parameters3);
+            rows = dbConnection.DoExecProcedureDict("pathlog_sel_sp", parameters3);
             foreach (Dictionary<string, object> row in rows)
             {
                 auxTrip.PathLog.Add(PathLogPoint.LoadFromDb(ulong.Parse(row["id"].ToString()), "", 0));
@@ -240,7 +240,7 @@ namespace SybeRenDataStructure
         /// </summary>
         public void Save(string ConnectionString, User savingUser, SaveType saveType)
         {
-            DbConnection _og = DbConnection.GetInstance(ConnectionString);
+            DbConnection dbConnection = DbConnection.GetInstance(ConnectionString);
             List<Dictionary<string, object>> rows = null;
             if (saveType == SaveType.NEW)
             {
@@ -269,7 +269,7 @@ namespace SybeRenDataStructure
                 parameters.Add(ValidateBy == null ? DBNull.Value : (object)Convert.ToInt64(ValidateBy.Id));
                 parameters.Add(Valid ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
-                rows = _og.DoExecProcedureOrderedParameters("trip_save_sp", parameters);
+                rows = dbConnection.DoExecProcedureOrderedParameters("trip_save_sp", parameters);
 
             }
             else if (saveType == SaveType.EDIT)
@@ -294,7 +294,7 @@ namespace SybeRenDataStructure
                 parameters.Add(ValidateBy == null ? DBNull.Value : (object)Convert.ToInt64(ValidateBy.Id));
                 parameters.Add(Valid ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
-                rows = _og.DoExecProcedureOrderedParameters("trip_save_sp", parameters);
+                rows = dbConnection.DoExecProcedureOrderedParameters("trip_save_sp", parameters);
             }
 
             // Only the id is read back, unlike Vehicle.Save. CreateDate and LastEditDate stay as

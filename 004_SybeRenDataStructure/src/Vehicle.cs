@@ -113,16 +113,16 @@ namespace SybeRenDataStructure
         /// </summary>
         public static Vehicle LoadFromDb(ulong id, string ConnectionString, int TreeDepth)
         {
-            DbConnection _og = DbConnection.GetInstance(ConnectionString);
+            DbConnection dbConnection = DbConnection.GetInstance(ConnectionString);
             // The id is a ulong turned into digits, so only a number can reach the command text
             // here.
-            List<Dictionary<string, object>> rows = _og.DoCommandDict(@"EXEC vehicle_sel_sp @trantype = 'ONE',	@id = " + id.ToString());
+            List<Dictionary<string, object>> rows = dbConnection.DoCommandDict(@"EXEC vehicle_sel_sp @trantype = 'ONE',	@id = " + id.ToString());
             if (rows.Count == 0)
             {
                 throw new Exception("No record found");
             }
 
-            ulong idO = Convert.ToUInt64(rows[0]["id"]);
+            ulong vehicleId = Convert.ToUInt64(rows[0]["id"]);
             string mark = rows[0]["mark"].ToString();
             string type = rows[0]["type"].ToString();
             // The category is loaded with an empty connection string and depth 0, so it depends on
@@ -133,7 +133,7 @@ namespace SybeRenDataStructure
             // Licenses are split on ',' with no trimming. A stored "B, C" becomes "B" and " C",
             // and an empty column gives a list with one empty string. Maintainances and both user
             // references are left null.
-            Vehicle auxVehicle = new Vehicle(idO, mark, type, category, registrationMark, new List<string>(drivingLicencesString.Split(',')), Convert.ToInt32(rows[0]["kilometerreading"]), DateTime.Parse(rows[0]["lasttechnicalcontroldate"].ToString()), rows[0]["insurance"].ToString(), Convert.ToInt32(rows[0]["year"]), null, null, Convert.ToDateTime(rows[0]["createdate"]), null, Convert.ToDateTime(rows[0]["lasteditdate"]), Convert.ToBoolean(rows[0]["valid"]));
+            Vehicle auxVehicle = new Vehicle(vehicleId, mark, type, category, registrationMark, new List<string>(drivingLicencesString.Split(',')), Convert.ToInt32(rows[0]["kilometerreading"]), DateTime.Parse(rows[0]["lasttechnicalcontroldate"].ToString()), rows[0]["insurance"].ToString(), Convert.ToInt32(rows[0]["year"]), null, null, Convert.ToDateTime(rows[0]["createdate"]), null, Convert.ToDateTime(rows[0]["lasteditdate"]), Convert.ToBoolean(rows[0]["valid"]));
             return auxVehicle;
         }
 
@@ -144,7 +144,7 @@ namespace SybeRenDataStructure
         /// </summary>
         public void Save(string ConnectionString, User savingUser, SaveType saveType)
         {
-            DbConnection _og = DbConnection.GetInstance(ConnectionString);
+            DbConnection dbConnection = DbConnection.GetInstance(ConnectionString);
             List<Dictionary<string, object>> rows = null;
             if (saveType == SaveType.NEW)
             {
@@ -167,7 +167,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Year);
                 parameters.Add(Valid ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
-                rows = _og.DoExecProcedureOrderedParameters("vehicle_save_sp", parameters);
+                rows = dbConnection.DoExecProcedureOrderedParameters("vehicle_save_sp", parameters);
             }
             else if (saveType == SaveType.EDIT)
             {
@@ -185,7 +185,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Year);
                 parameters.Add(Valid ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
-                rows = _og.DoExecProcedureOrderedParameters("vehicle_save_sp", parameters);
+                rows = dbConnection.DoExecProcedureOrderedParameters("vehicle_save_sp", parameters);
             }
 
             // The returned row supplies the stored id and the server-side timestamps, so after a

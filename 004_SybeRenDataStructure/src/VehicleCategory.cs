@@ -114,7 +114,7 @@ namespace SybeRenDataStructure
         public void Save(string ConnectionString, User savingUser, SaveType saveType)
         {
             DbConnection conn = DbConnection.GetInstance(ConnectionString);
-            List<Dictionary<string, object>> devCat = null;
+            List<Dictionary<string, object>> rows = null;
 
             // Any SaveType other than NEW or EDIT skips the procedure call and leaves this object
             // unchanged.
@@ -134,7 +134,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
 
-                devCat = conn.DoExecProcedureOrderedParameters("vehiclecategory_save_sp", parameters);
+                rows = conn.DoExecProcedureOrderedParameters("vehiclecategory_save_sp", parameters);
             }
             else if (saveType == SaveType.EDIT)
             {
@@ -148,16 +148,16 @@ namespace SybeRenDataStructure
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));
 
-                devCat = conn.DoExecProcedureOrderedParameters("vehiclecategory_save_sp", parameters);
+                rows = conn.DoExecProcedureOrderedParameters("vehiclecategory_save_sp", parameters);
             }
 
             // Only the id and timestamps come back from the database; the other fields keep the
             // values held before the save.
-            if (devCat != null)
+            if (rows != null)
             {
-                Id = Convert.ToUInt64(devCat[0]["id"]);
-                CreateDate = Convert.ToDateTime(devCat[0]["createdate"]);
-                LastEditDate = Convert.ToDateTime(devCat[0]["lasteditdate"]);
+                Id = Convert.ToUInt64(rows[0]["id"]);
+                CreateDate = Convert.ToDateTime(rows[0]["createdate"]);
+                LastEditDate = Convert.ToDateTime(rows[0]["lasteditdate"]);
             }
         }
 

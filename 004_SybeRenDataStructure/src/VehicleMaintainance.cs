@@ -121,7 +121,7 @@ namespace SybeRenDataStructure
         public void Save(string ConnectionString, User savingUser, SaveType saveType, Vehicle vehicle)
         {
             DbConnection conn = DbConnection.GetInstance(ConnectionString);
-            List<Dictionary<string, object>> usr = null;
+            List<Dictionary<string, object>> rows = null;
 
             if (saveType == SaveType.NEW)
             {
@@ -137,7 +137,7 @@ namespace SybeRenDataStructure
                 parameters.Add(Notes);
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id)); 
-                usr = conn.DoExecProcedureOrderedParameters("vehiclemaintainance_save_sp", parameters);
+                rows = conn.DoExecProcedureOrderedParameters("vehiclemaintainance_save_sp", parameters);
             }
             else if (saveType == SaveType.EDIT)
             {
@@ -152,18 +152,18 @@ namespace SybeRenDataStructure
                 parameters.Add(Valid == true ? 1 : 0);
                 parameters.Add(Convert.ToInt64(savingUser.Id));//modify by
 
-                usr = conn.DoExecProcedureOrderedParameters("vehiclemaintainance_save_sp", parameters);
+                rows = conn.DoExecProcedureOrderedParameters("vehiclemaintainance_save_sp", parameters);
             }
 
             // After saving, the creator and last editor are reloaded at depth 0. Each is one extra
             // query, and their own audit users stay null.
-            if (usr != null)
+            if (rows != null)
             {
-                Id = Convert.ToUInt64(usr[0]["id"]);
-                CreateBy = User.LoadFromDb(Convert.ToUInt64(usr[0]["createby"]), "", 0);
-                CreateDate = Convert.ToDateTime(usr[0]["createdate"]);
-                LastEditBy = User.LoadFromDb(Convert.ToUInt64(usr[0]["lasteditby"]), "", 0);
-                LastEditDate = Convert.ToDateTime(usr[0]["lasteditdate"]);
+                Id = Convert.ToUInt64(rows[0]["id"]);
+                CreateBy = User.LoadFromDb(Convert.ToUInt64(rows[0]["createby"]), "", 0);
+                CreateDate = Convert.ToDateTime(rows[0]["createdate"]);
+                LastEditBy = User.LoadFromDb(Convert.ToUInt64(rows[0]["lasteditby"]), "", 0);
+                LastEditDate = Convert.ToDateTime(rows[0]["lasteditdate"]);
             }
         }
         #endregion

@@ -12,10 +12,10 @@ namespace SybeRenRSSPlugin
     /// </summary>
     public class FormRAPTRSSPluginConfig : System.Windows.Forms.Form
     {
-        private System.Windows.Forms.MainMenu mainMenu1;
-        private System.Windows.Forms.MenuItem menuItem1;
-        private System.Windows.Forms.MenuItem menuItem2;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.MainMenu mainMenu;
+        private System.Windows.Forms.MenuItem menuItemSave;
+        private System.Windows.Forms.MenuItem menuItemClose;
+        private System.Windows.Forms.TextBox textBoxUrl;
         private System.Windows.Forms.Label labelUrl;
         private main plugin;
         private System.Resources.ResourceManager rm;
@@ -40,37 +40,37 @@ namespace SybeRenRSSPlugin
         /// </summary>
         private void InitializeComponent()
         {
-            this.mainMenu1 = new System.Windows.Forms.MainMenu();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.mainMenu = new System.Windows.Forms.MainMenu();
+            this.menuItemSave = new System.Windows.Forms.MenuItem();
+            this.menuItemClose = new System.Windows.Forms.MenuItem();
+            this.textBoxUrl = new System.Windows.Forms.TextBox();
             this.labelUrl = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
-            // mainMenu1
+            // mainMenu
             // 
-            this.mainMenu1.MenuItems.Add(this.menuItem1);
-            this.mainMenu1.MenuItems.Add(this.menuItem2);
+            this.mainMenu.MenuItems.Add(this.menuItemSave);
+            this.mainMenu.MenuItems.Add(this.menuItemClose);
             // 
-            // menuItem1
+            // menuItemSave
             // 
-            this.menuItem1.Text = "Save";
-            this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+            this.menuItemSave.Text = "Save";
+            this.menuItemSave.Click += new System.EventHandler(this.menuItemSave_Click);
             // 
-            // menuItem2
+            // menuItemClose
             // 
-            this.menuItem2.Text = "Cancel";
-            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            this.menuItemClose.Text = "Cancel";
+            this.menuItemClose.Click += new System.EventHandler(this.menuItemClose_Click);
             // 
-            // textBox1
+            // textBoxUrl
             // 
-            this.textBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top 
+            this.textBoxUrl.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.textBox1.Location = new System.Drawing.Point(3, 36);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(234, 21);
-            this.textBox1.TabIndex = 0;
+            this.textBoxUrl.Location = new System.Drawing.Point(3, 36);
+            this.textBoxUrl.Name = "textBoxUrl";
+            this.textBoxUrl.Size = new System.Drawing.Size(234, 21);
+            this.textBoxUrl.TabIndex = 0;
             // 
             // labelUrl
             // 
@@ -88,9 +88,9 @@ namespace SybeRenRSSPlugin
             this.BackColor = System.Drawing.SystemColors.WindowFrame;
             this.ClientSize = new System.Drawing.Size(240, 268);
             this.Controls.Add(this.labelUrl);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.textBoxUrl);
             this.ForeColor = System.Drawing.SystemColors.ActiveCaptionText;
-            this.Menu = this.mainMenu1;
+            this.Menu = this.mainMenu;
             this.Name = "FormRAPTRSSPluginConfig";
             this.Text = "FormRAPTRSSPluginConfig";
             this.ResumeLayout(false);
@@ -110,14 +110,14 @@ namespace SybeRenRSSPlugin
             adjustCulture();
             // The plug-in passed in must be a main instance, or the cast throws.
             this.plugin = (main)plugin;
-            this.textBox1.Text = this.plugin.Url;
+            this.textBoxUrl.Text = this.plugin.Url;
         }
 
-        private void menuItem1_Click(object sender, EventArgs e)
+        private void menuItemSave_Click(object sender, EventArgs e)
         {
             // This only sets the address in memory, and the reader picks it up too. Writing it to
             // the registry is left to SaveSettings.
-            plugin.Url = textBox1.Text;
+            plugin.Url = textBoxUrl.Text;
             Close();
         }
 
@@ -126,12 +126,12 @@ namespace SybeRenRSSPlugin
             // The base name must match the embedded resource. The second menu item uses the
             // "Close" key, not "Cancel".
             rm = new ResourceManager("SybeRenRSSPlugin.Language", typeof(FormRAPTRSSPluginConfig).Assembly);
-            menuItem1.Text = rm.GetString("Save", culture);
-            menuItem2.Text = rm.GetString("Close", culture);
+            menuItemSave.Text = rm.GetString("Save", culture);
+            menuItemClose.Text = rm.GetString("Close", culture);
             Text = "RSS";
         }
 
-        private void menuItem2_Click(object sender, EventArgs e)
+        private void menuItemClose_Click(object sender, EventArgs e)
         {
             Close();
         }

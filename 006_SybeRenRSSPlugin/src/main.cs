@@ -169,7 +169,7 @@ namespace SybeRenRSSPlugin
             listViewNews.Height = TabPage.Height - textBoxFeed.Height - buttonReload.Height - 10;
             listViewNews.Top = textBoxFeed.Height + 5;
             listViewNews.FullRowSelect = true;
-            listViewNews.SelectedIndexChanged += new EventHandler(listViesNewsItem_click);
+            listViewNews.SelectedIndexChanged += new EventHandler(listViewNewsItem_click);
             ColumnHeader head = new ColumnHeader();
             head.Text = rm.GetString("Title", culture);
             head.Width = 100;
@@ -227,7 +227,7 @@ namespace SybeRenRSSPlugin
                 Cursor.Current = Cursors.Default;
             }
         }
-        public void listViesNewsItem_click(object sender, EventArgs e)
+        public void listViewNewsItem_click(object sender, EventArgs e)
         {
             // The SelectedIndexChanged event also fires when the selection is cleared, leaving no
             // index.
