@@ -55,7 +55,7 @@ namespace SybeRenDataStructure
         /// </summary>
         public Item()
         {
-            Id = (ulong)0;
+            Id = 0;
             CreateBy = null;
             LastEditBy = null;
             CreateDate = DateTime.Now;

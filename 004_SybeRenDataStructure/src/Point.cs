@@ -89,7 +89,7 @@ namespace SybeRenDataStructure
                
                 List<object> prm = new List<object>();
                 prm.Add("NEW");
-                prm.Add((int)0);
+                prm.Add(0);
                 prm.Add(Name);
                 prm.Add(Latitude);
                 prm.Add(Longitude);

@@ -84,7 +84,7 @@ namespace SybeRenDataStructure
             {
                 List<object> prm = new List<object>();
                 prm.Add("NEW");
-                prm.Add((int)0);
+                prm.Add(0);
                 prm.Add(Convert.ToInt64(trip.Id));
                 prm.Add(Convert.ToInt64(ThroughfarePoint.Id));
                 prm.Add(Seqno);

@@ -200,8 +200,8 @@ namespace RAPTDesktopDataStructure
         public static double DMStoDecimalDeg(int deg, int min, double sec, String orientation)
         {
             double ret = sec / 60.0;
-            ret = (ret + (double)min) / 60.0;
-            ret = ret + (double)deg;
+            ret = (ret + min) / 60.0;
+            ret = ret + deg;
             if (orientation == "S" || orientation == "W")
                 ret = ret * -1;
             else
