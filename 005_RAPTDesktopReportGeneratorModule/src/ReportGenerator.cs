@@ -32,7 +32,6 @@ namespace RAPTDesktopReportGeneratorModule
             Excel.Application xlExcel;
             Excel.Workbook xlWorkBook;
             Excel.Worksheet xlWorkSheet;
-            Excel.Range range;
 
             xlExcel = new Excel.Application();
             // The resource value starts with a backslash, so appending it to the startup path
@@ -41,7 +40,6 @@ namespace RAPTDesktopReportGeneratorModule
             xlWorkBook = xlExcel.Workbooks.Open(Application.StartupPath + rm.GetString("TripRecordFile",culture), 0, false, 5, "", "", true, Excel.XlPlatform.xlWindows,
                         "\t", false, false, 0, false, true, 0);
             xlWorkSheet = (Excel.Worksheet)xlWorkBook.Worksheets.get_Item(1);
-            range = xlWorkSheet.UsedRange;
                   
          
 
@@ -63,13 +61,13 @@ namespace RAPTDesktopReportGeneratorModule
                 // on this order. Stops are ordered by Seqno, so the first is the departure and the
                 // last the arrival.
                 trip.TripPoints.Sort((x, y) => x.Seqno.CompareTo(y.Seqno));
-                string versh = "";
+                string route = "";
                 for (int i = 0; i < trip.TripPoints.Count; i++)
                 {
-                    if (i > 0) { versh += " - "; }
-                    versh += trip.TripPoints[i].PointName;
+                    if (i > 0) { route += " - "; }
+                    route += trip.TripPoints[i].PointName;
                 }
-                xlWorkSheet.Cells[17, 6] = versh;
+                xlWorkSheet.Cells[17, 6] = route;
 
                 if (trip.TripPoints.Count > 0)
                 {
@@ -114,13 +112,11 @@ namespace RAPTDesktopReportGeneratorModule
             Excel.Application xlExcel;
             Excel.Workbook xlWorkBook;
             Excel.Worksheet xlWorkSheet;
-            Excel.Range range;
 
             xlExcel = new Excel.Application();
             xlWorkBook = xlExcel.Workbooks.Open(Application.StartupPath + rm.GetString("MaintainanceRecordFile",culture), 0, false, 5, "", "", true, Excel.XlPlatform.xlWindows,
                         "\t", false, false, 0, false, true, 0);
             xlWorkSheet = (Excel.Worksheet)xlWorkBook.Worksheets.get_Item(1);
-            range = xlWorkSheet.UsedRange;
 
             if (maintainance.MaintainanceMan != null) xlWorkSheet.Cells[4, 5] = maintainance.MaintainanceMan.Surname + " " + maintainance.MaintainanceMan.Name;
             if (vehicle != null) xlWorkSheet.Cells[6, 5] = vehicle.Mark + " " + vehicle.Type + " " + vehicle.RegistrationMark;
@@ -174,13 +170,11 @@ namespace RAPTDesktopReportGeneratorModule
             Excel.Application xlExcel;
             Excel.Workbook xlWorkBook;
             Excel.Worksheet xlWorkSheet;
-            Excel.Range range;
 
             xlExcel = new Excel.Application();
             xlWorkBook = xlExcel.Workbooks.Open(Application.StartupPath + rm.GetString("TripRecordFiltred",culture), 0, false, 5, "", "", true, Excel.XlPlatform.xlWindows,
                         "\t", false, false, 0, false, true, 0);
             xlWorkSheet = (Excel.Worksheet)xlWorkBook.Worksheets.get_Item(1);
-            range = xlWorkSheet.UsedRange;
 
             for (int i = 0; i < trips.Count; i++)
             {

@@ -95,11 +95,6 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         public Range Cells { get; }
-
-        public Range UsedRange
-        {
-            get { return Cells; }
-        }
     }
 
     public class Range

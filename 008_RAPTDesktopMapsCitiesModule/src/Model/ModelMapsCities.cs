@@ -49,7 +49,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
-            List<Dictionary<string, object>> itemsUP = connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
+            connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
 
             return map;
         }
@@ -60,7 +60,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
-            List<Dictionary<string, object>> itemsUP = connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
+            connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
 
             return map;
         }
@@ -70,7 +70,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "map" };
-            List<Dictionary<string, object>> itemsUP = connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
+            connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
             
             return map;
         }
@@ -134,7 +134,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
 
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "point" };
-            List<Dictionary<string, object>> itemsUP = connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
+            connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
 
             return point;
         }
@@ -144,7 +144,7 @@ namespace RAPTDesktopMapsCitiesModule.Model
             
             //update act
             string[] parametersUP = new string[] { "UPDATE_MARK", "point" };
-            List<Dictionary<string, object>> itemsUP = connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
+            connection.DoExecProcedureDict("updatemarks_save_sp", parametersUP);
 
 
             return point;
