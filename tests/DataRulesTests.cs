@@ -7,7 +7,7 @@ using Mobile = SybeRenDataStructure;
 namespace Tests
 {
     /// <summary>
-    /// The rules that jobs 14-18 rest on, desktop (010) and mobile (004).
+    /// The rules that the data objects rest on, desktop and mobile.
     /// </summary>
     public class DataRulesTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Job 13: the desktop (009) and mobile (002) DbConnection against the SQL Server stand-in.
+    /// The desktop and mobile DbConnection against the SQL Server stand-in.
     /// </summary>
     public class DbConnectionTests
     {

@@ -9,7 +9,7 @@ using SaveType = RAPTDesktopDataStructure.Item.SaveType;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 14-18 on the desktop side (010) through the SQL Server stand-in.
+    /// The desktop data objects through the SQL Server stand-in.
     /// </summary>
     public class DesktopDataTests
     {

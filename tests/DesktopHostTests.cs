@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 1-6: the desktop RSS plug-in (001) in the example host.
+    /// The desktop RSS plug-in in the example host.
     /// </summary>
     public class DesktopHostTests : IDisposable
     {

@@ -9,7 +9,7 @@ using Point = RAPTDesktopDataStructure.Point;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 19-20: the maps and cities controller (008) through the SQL Server stand-in, created
+    /// The maps and cities controller through the SQL Server stand-in, created
     /// as its callers do, after the connection.
     /// </summary>
     public class MapsCitiesTests

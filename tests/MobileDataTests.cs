@@ -8,7 +8,7 @@ using SaveType = SybeRenDataStructure.Item.SaveType;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 14-18 on the mobile side (004) through the SQL Server stand-in.
+    /// The mobile data objects through the SQL Server stand-in.
     /// </summary>
     public class MobileDataTests
     {

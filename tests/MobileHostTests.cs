@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 7-12: the mobile RSS (006) and GPS speed (003) plug-ins in the example host.
+    /// The mobile RSS and GPS speed plug-ins in the example host.
     /// </summary>
     public class MobileHostTests : IDisposable
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 21-23: the reports (005) written through the Excel stand-in, read back with NPOI.
+    /// The reports written through the Excel stand-in, read back with NPOI.
     /// </summary>
     public class ReportTests
     {
