@@ -1,4 +1,4 @@
-// Example: the desktop host's part for the RSS plug-in (001) and no more. The real host program is
+// Example: the desktop host's part for the RSS plug-in and no more. The real host program is
 // not part of this code; this window is its MDI parent and IApplicationBase.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Example: the mobile host's part for the RSS (006) and GPS speed (003) plug-ins and no more. The
+// Example: the mobile host's part for the RSS and GPS speed plug-ins and no more. The
 // real host program is not part of this code; this window with its tabs is its IApplicationBase,
 // and the GPS receiver stand-in replays the track file named on the command line.
 using System;

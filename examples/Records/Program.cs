@@ -1,4 +1,4 @@
-// Example for the libraries (002, 004, 005, 007, 008, 009, 010): records saved through the desktop
+// Example for the libraries: records saved through the desktop
 // data objects, listed through the maps and cities controller, loaded again on the mobile side and
 // written as the three reports. Usage: Records <server,port> <output folder> <password>
 using System;

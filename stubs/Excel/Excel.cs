@@ -1,5 +1,5 @@
 // Stand-in for Microsoft Excel and its interop assembly, which can't be had here: only the members
-// the report generator (005) calls. Workbooks are real .xls files read and written through NPOI.
+// the report generator calls. Workbooks are real .xls files read and written through NPOI.
 using System.IO;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

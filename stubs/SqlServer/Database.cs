@@ -1,5 +1,5 @@
 // Part of the SQL Server stand-in: the tables, held in memory, and the stored procedures that the
-// data objects (002, 004, 008, 009, 010) call, worked out from those callers.
+// data objects and the maps and cities controller call, worked out from those callers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
