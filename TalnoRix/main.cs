@@ -173,7 +173,7 @@ namespace TalnoRix
             }
         }
 
-        private delegate void SetSpeeds(GpsPosition positions);
+        private delegate void SetSpeeds(GpsPosition position);
 
         private void SetSpeedAndPosition(GpsPosition position)
         {
